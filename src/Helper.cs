@@ -179,7 +179,7 @@ namespace Wpf
                 var dxExt = Registry.GetValue(@"HKEY_CLASSES_ROOT\" + end, "", "").ToString();
                 if (!string.IsNullOrEmpty(dxExt))
                 {
-                    res = Registry.GetValue(@"HKEY_CLASSES_ROOT\" + dxExt + @"\SHELL\Open\COMMAND", "", " ").ToString();
+                    res = Registry.GetValue(@"HKEY_CLASSES_ROOT\" + dxExt + @"\SHELL\Open\COMMAND", "", " ").ToString().ToLower();
                 }
                 if (!string.IsNullOrEmpty(res))
                 {
@@ -232,6 +232,15 @@ namespace Wpf
     {
         Large = 0,
         Small = 1
+    }
+
+    /// <summary>
+    /// Folder ids that Helper passes to SHGetFolderPath.
+    /// </summary>
+    public enum CSIDL
+    {
+        APPDATA = 0x1A,
+        WINDOWS = 0x24
     }
 
     /// <summary>
