@@ -376,7 +376,7 @@ namespace Wpf
             return new Image { Source = bs };
         }
 
-        private bool isTelnumber(string s)
+        internal static bool isTelnumber(string s)
         {
             string pattern;
             s = s.Replace("+", "00");
@@ -391,7 +391,7 @@ namespace Wpf
             if (r.IsMatch(s)) return true;
             return false;
         }
-        private bool isEmail(string emailAddress)
+        internal static bool isEmail(string emailAddress)
         {
             if (emailAddress.StartsWith("mailto:")) emailAddress = emailAddress.Substring(7);
             string emailPattern = "^(([^<>()[\\]\\\\.,;:\\s@\\\"]+(\\.[^<>()[\\]\\\\.,;:\\s@\\\"]+)*)|(\\\".+\\\"))@((\\[[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\.[0-9]{1,3}\\])|(([a-zA-Z\\-0-9]+\\.)+[a-zA-Z]{2,}))$";
