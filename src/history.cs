@@ -444,6 +444,7 @@ namespace Wpf
                         {
                             updateEntry(m,true);
                         }
+                        break;
                     }
                 }
             }
