@@ -233,7 +233,7 @@ namespace Wpf
             }
             else
             {
-                if (nullmenu.Header != null) { nullmenu.Header = null; mymenu.Items.RemoveAt(0); }
+                if (nullmenu.Header != null) { nullmenu.Header = null; mymenu.Items.Remove(nullmenu); }
             }
         }
         public static T Limex<T>(Func<T> F, int Timeout, out bool dirExists)
