@@ -59,17 +59,25 @@ namespace Wpf
         {
             if (ich.Opacity < 0.1)
             {
-                System.Drawing.Point pt;
-                pt = new System.Drawing.Point();
-                GetCursorPos(ref pt);
-
-                System.Drawing.Point upperLeft = TrayInfo.GetTrayLocation(left, top);
-                Left = (upperLeft.X + pt.X) / 2;
-                Top = (upperLeft.Y + pt.Y) / 2;
-
-                this.BeginAnimation(Window.OpacityProperty,
-                             new DoubleAnimation(ich.Opacity, 0.99, new Duration(new TimeSpan(0, 0, 0, 0, 500))));
+                fadeIn(this, left, top);
             }
+        }
+        /// <summary>
+        /// Places the window halfway between the cursor and the tray point for these offsets, and
+        /// fades it in.
+        /// </summary>
+        internal static void fadeIn(Window w, int left, int top)
+        {
+            System.Drawing.Point pt;
+            pt = new System.Drawing.Point();
+            GetCursorPos(ref pt);
+
+            System.Drawing.Point upperLeft = TrayInfo.GetTrayLocation(left, top);
+            w.Left = (upperLeft.X + pt.X) / 2;
+            w.Top = (upperLeft.Y + pt.Y) / 2;
+
+            w.BeginAnimation(Window.OpacityProperty,
+                         new DoubleAnimation(w.Opacity, 0.99, new Duration(new TimeSpan(0, 0, 0, 0, 500))));
         }
         private void ich_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
