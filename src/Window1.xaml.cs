@@ -301,11 +301,7 @@ namespace Wpf
         }
         private void ich_Loaded(object sender, RoutedEventArgs e)
         {
-            WindowInteropHelper wndHelper = new WindowInteropHelper(this);
-            int exStyle = (int)menu.GetWindowLong(wndHelper.Handle, (int)menu.GetWindowLongFields.GWL_EXSTYLE);
-
-            exStyle |= (int)menu.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
-            menu.SetWindowLong(wndHelper.Handle, (int)menu.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
+            menu.toolWindow(this);
         }
 
         private void ich_MouseMove(object sender, MouseEventArgs e)

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media.Animation;
-using System.Windows.Interop;
 
 namespace Wpf
 {
@@ -34,11 +33,7 @@ namespace Wpf
         }
         private void ich_Loaded(object sender, RoutedEventArgs e)
         {
-            WindowInteropHelper wndHelper = new WindowInteropHelper(this);
-            int exStyle = (int)menu.GetWindowLong(wndHelper.Handle, (int)menu.GetWindowLongFields.GWL_EXSTYLE);
-
-            exStyle |= (int)menu.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
-            menu.SetWindowLong(wndHelper.Handle, (int)menu.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
+            menu.toolWindow(this);
         }
     }
 }

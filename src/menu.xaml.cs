@@ -99,7 +99,14 @@ namespace Wpf
             {
                 imgClose.ToolTip = App.appName + " beenden";
             }
-            WindowInteropHelper wndHelper = new WindowInteropHelper(this);
+            toolWindow(this);
+        }
+        /// <summary>
+        /// Gives the window the tool-window style, which keeps it out of the task switcher.
+        /// </summary>
+        internal static void toolWindow(Window w)
+        {
+            WindowInteropHelper wndHelper = new WindowInteropHelper(w);
             int exStyle = (int)GetWindowLong(wndHelper.Handle, (int)GetWindowLongFields.GWL_EXSTYLE);
 
             exStyle |= (int)ExtendedWindowStyles.WS_EX_TOOLWINDOW;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media.Animation;
-using System.Windows.Interop;
 
 namespace Wpf
 {
@@ -46,11 +45,7 @@ namespace Wpf
             {
                 imgHide.ToolTip = "Symbol ausblenden";
             }
-            WindowInteropHelper wndHelper = new WindowInteropHelper(this);
-            int exStyle = (int)menu.GetWindowLong(wndHelper.Handle, (int)menu.GetWindowLongFields.GWL_EXSTYLE);
-
-            exStyle |= (int)menu.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
-            menu.SetWindowLong(wndHelper.Handle, (int)menu.GetWindowLongFields.GWL_EXSTYLE, (IntPtr)exStyle);
+            menu.toolWindow(this);
         }
 
         private void ich_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
