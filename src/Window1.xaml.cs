@@ -105,11 +105,14 @@ namespace Wpf
                     PID = checkString(text);
                     if (PID == 0 && App.enablesmartdetection)
                     {
+                        // A word counts only as a link, not as a search text, or every longer
+                        // text would give its first word.
                         foreach (string word in text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
                         {
-                            PID = checkString(word);
-                            if (PID != 0)
+                            int kind = checkString(word);
+                            if (kind != 0 && kind != SEARCH)
                             {
+                                PID = kind;
                                 text = word;
                                 break;
                             }
