@@ -45,13 +45,14 @@ namespace Wpf
         }
 
         /// <summary>
-        /// Asks with the file attributes alone, so a missing or empty path still gives the
-        /// generic icon for its extension.
+        /// An existing file gives its own icon; a null, empty or missing path is asked with the
+        /// file attributes alone, so it still gives the generic icon for its extension.
         /// </summary>
         public static Icon IconFromFile(string file, IconSize size)
         {
             SHFILEINFO info = new SHFILEINFO();
-            SHGetFileInfo(file ?? string.Empty, FILE_ATTRIBUTE_NORMAL, ref info, (uint)Marshal.SizeOf(info), SHGFI_ICON | SHGFI_USEFILEATTRIBUTES | (uint)size);
+            uint byAttributes = File.Exists(file) ? 0 : SHGFI_USEFILEATTRIBUTES;
+            SHGetFileInfo(file ?? string.Empty, FILE_ATTRIBUTE_NORMAL, ref info, (uint)Marshal.SizeOf(info), SHGFI_ICON | byAttributes | (uint)size);
             return ToIcon(info.hIcon);
         }
 
