@@ -35,8 +35,8 @@ namespace Wpf
         /// </summary>
         public static void SetAutoStart(string keyName, string assemblyLocation)
         {
-            RegistryKey rkApp = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
-            rkApp.SetValue(keyName, assemblyLocation);
+            using (RegistryKey rkApp = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                rkApp.SetValue(keyName, assemblyLocation);
         }
 
         /// <summary>
@@ -44,11 +44,13 @@ namespace Wpf
         /// </summary>
         public static bool IsAutoStartEnabled(string keyName, string assemblyLocation)
         {
-            RegistryKey rkApp = Registry.CurrentUser.OpenSubKey(RUN_LOCATION);
-            if (rkApp == null) return false;
-            string value = (string)rkApp.GetValue(keyName);
-            if (value == null) return false;
-            return (value == assemblyLocation);
+            using (RegistryKey rkApp = Registry.CurrentUser.OpenSubKey(RUN_LOCATION))
+            {
+                if (rkApp == null) return false;
+                string value = (string)rkApp.GetValue(keyName);
+                if (value == null) return false;
+                return (value == assemblyLocation);
+            }
         }
 
         /// <summary>
@@ -57,8 +59,8 @@ namespace Wpf
         /// </summary>
         public static void UnSetAutoStart(string keyName)
         {
-            RegistryKey rkApp = Registry.CurrentUser.CreateSubKey(RUN_LOCATION);
-            rkApp.DeleteValue(keyName);
+            using (RegistryKey rkApp = Registry.CurrentUser.CreateSubKey(RUN_LOCATION))
+                rkApp.DeleteValue(keyName);
         }
 
         
@@ -146,7 +148,7 @@ namespace Wpf
                 }
                 else
                 { 
-                    StringBuilder sb = new StringBuilder();
+                    StringBuilder sb = new StringBuilder(260);
                     SHGetFolderPath(IntPtr.Zero, (int)CSIDL.WINDOWS, IntPtr.Zero, 0, sb);
                     app = sb.ToString() + @"\explorer.exe";
                 }                   
@@ -166,7 +168,8 @@ namespace Wpf
         /// Takes an extension such as ".txt", reads its class name from HKEY_CLASSES_ROOT, then
         /// that class's open command. For "c:\x\ed.exe" "%1", the cut after .exe leaves
         /// "c:\x\ed.exe, and splitting on quotes gives an empty string and c:\x\ed.exe, so the
-        /// second part is returned.
+        /// second part is returned. An extension or class without a registry key gives an empty
+        /// string.
         /// </summary>
         internal string getDefaultProgram(string end)
         {
@@ -176,10 +179,10 @@ namespace Wpf
 
             try
             {
-                var dxExt = Registry.GetValue(@"HKEY_CLASSES_ROOT\" + end, "", "").ToString();
+                var dxExt = Convert.ToString(Registry.GetValue(@"HKEY_CLASSES_ROOT\" + end, "", ""));
                 if (!string.IsNullOrEmpty(dxExt))
                 {
-                    res = Registry.GetValue(@"HKEY_CLASSES_ROOT\" + dxExt + @"\SHELL\Open\COMMAND", "", " ").ToString().ToLower();
+                    res = Convert.ToString(Registry.GetValue(@"HKEY_CLASSES_ROOT\" + dxExt + @"\SHELL\Open\COMMAND", "", " ")).ToLower();
                 }
                 if (!string.IsNullOrEmpty(res))
                 {
@@ -211,7 +214,7 @@ namespace Wpf
         /// </summary>
         internal string GetAppPath()
         {
-            StringBuilder sb = new StringBuilder();
+            StringBuilder sb = new StringBuilder(260);
             SHGetFolderPath(IntPtr.Zero, (int)CSIDL.APPDATA, IntPtr.Zero, 0, sb);
             return sb.ToString();
         }
