@@ -1,13 +1,13 @@
 /*
  * Runs a tray program whose one App instance owns all shared state in static fields that other
  * windows read and write. At startup it exits if another process runs the same executable, checks
- * the installed runtime, picks German or English from the culture, and prepares a per-user folder
- * under AppData holding an ini file and icon images. It then loads the ini file that sits beside
- * the executable into those statics, builds the windows and wires the timers. Moving the mouse
- * over the tray icon shows two small menu windows and a click shows the main menu; each window is
- * hidden by its own timer. The Tag of each timer is non-null while its window is shown, and the
- * base icon image comes back only when all three Tags are null. A six-hour timer saves the history
- * and restarts the whole process.
+ * the installed runtime and picks German or English from the culture. It then loads the ini file
+ * that sits beside the executable into those statics, prepares a per-user folder under AppData
+ * holding an ini file and icon images of the programs found, builds the windows and wires the
+ * timers. Moving the mouse over the tray icon shows two small menu windows and a click shows the
+ * main menu; each window is hidden by its own timer. The Tag of each timer is non-null while its
+ * window is shown, and the base icon image comes back only when all three Tags are null. A
+ * six-hour timer saves the history and restarts the whole process.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -160,13 +160,16 @@ namespace Wpf
         }    
 
         /// <summary>
-        /// Order matters: instance and runtime checks, language, user folder and images, then ini
-        /// settings, then windows.
+        /// Order matters: instance and runtime checks, language, then ini settings, user folder and
+        /// images, then windows.
         /// </summary>
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
-            if (PriorProcess() != null)
+            // A restart starts this process while the one it replaces is still ending, so that
+            // one is given a few seconds to exit before it counts as a running instance.
+            System.Diagnostics.Process prior = PriorProcess();
+            if (prior != null && !prior.WaitForExit(5000))
             {
                 Shutdown();
                 return;
@@ -218,10 +221,6 @@ namespace Wpf
 
             path = System.IO.Path.Combine(help.GetAppPath(), appName);
 
-            // Creates the user folder, an empty user ini and the program icon images before any
-            // settings are read.
-            MakeConfig(path);
-
             // The ini path is the executable path with its last three characters "exe" replaced by
             // "ini", e.g. app.exe becomes app.ini.
             if (System.IO.File.Exists(System.Windows.Forms.Application.ExecutablePath.Substring(0, System.Windows.Forms.Application.ExecutablePath.Length - 3) + "ini"))
@@ -229,6 +228,9 @@ namespace Wpf
                 i = new IniFile(System.Windows.Forms.Application.ExecutablePath.Substring(0, System.Windows.Forms.Application.ExecutablePath.Length - 3) + "ini");
                 // init fills the static settings before the history and menu windows are built.
                 init();
+                // Creates the user folder, an empty user ini and the icon images of the programs
+                // that init found.
+                MakeConfig(path);
 
                 myhistory = new history();
                 MainMenu = new mainmenu();
@@ -273,7 +275,7 @@ namespace Wpf
 
                 // Created only when missing, so an existing user ini is kept.
                 if (!File.Exists(userFile.FullName))
-                    File.Create(userFile.FullName);                
+                    File.Create(userFile.FullName).Close();
 
                 string temppath = App.explorer;
 
@@ -315,6 +317,8 @@ namespace Wpf
                 System.Drawing.Bitmap bmp = new System.Drawing.Bitmap(bitmap);
                 IntPtr hBitmap = bmp.GetHbitmap();
                 bitmapSource = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                IconHandler.DeleteObject(hBitmap);
+                bmp.Dispose();
 
                 // FileMode.Create truncates an existing file; FileShare.Read lets other readers
                 // open it while it is written.
@@ -386,10 +390,8 @@ namespace Wpf
             else
             {
                 error = true;
-                // The log path is the executable path minus its last 11 characters plus
-                // "error.log", e.g. a folder path ending in ClipMon.exe (11 characters) gives
-                // error.log in that folder.
-                errorfile = new IniFile(System.Windows.Forms.Application.ExecutablePath.Substring(0, System.Windows.Forms.Application.ExecutablePath.Length - 11) + "error.log");
+                // The error log sits in the executable's folder.
+                errorfile = new IniFile(System.IO.Path.Combine(System.Windows.Forms.Application.StartupPath, "error.log"));
             }
 
             int.TryParse(i.IniReadValue("main", "logdebug"), out a);
@@ -604,14 +606,14 @@ namespace Wpf
             mainTimer.Start();
 
             // Logs a summary of the settings; it writes only when logdebug enabled debug above.
-            logDebug("savehistory " + save.ToString() + " | logerrors " + error.ToString() + " | userpath " + path.ToString() + " | programpath " + System.Windows.Forms.Application.ExecutablePath.Substring(0, System.Windows.Forms.Application.ExecutablePath.Length - 11).ToString() + " ");
+            logDebug("savehistory " + save.ToString() + " | logerrors " + error.ToString() + " | userpath " + path.ToString() + " | programpath " + System.Windows.Forms.Application.StartupPath + " ");
             
         }
 
         /// <summary>
         /// Puts back the base arrow only when none of the three menu timers is marked active, so
         /// the icon stays highlighted while any menu is shown. Each call makes a new icon handle
-        /// from the resource bitmap.
+        /// from the resource bitmap and destroys the one it replaces.
         /// </summary>
         public static void notifyIcon1()
         {
@@ -620,7 +622,10 @@ namespace Wpf
             {
                 System.Drawing.Bitmap btmap = new System.Drawing.Bitmap(Wpf.Properties.Resources.pfeil31);
                 IntPtr Hicon = btmap.GetHicon();
+                btmap.Dispose();
+                System.Drawing.Icon old = notifyIcon.Icon;
                 notifyIcon.Icon = System.Drawing.Icon.FromHandle(Hicon);
+                if (old != null) IconHandler.DestroyIcon(old.Handle);
             }
         }
 
@@ -631,7 +636,10 @@ namespace Wpf
         {
             System.Drawing.Bitmap btmap = new System.Drawing.Bitmap(Wpf.Properties.Resources.pfeil41);
             IntPtr Hicon = btmap.GetHicon();
+            btmap.Dispose();
+            System.Drawing.Icon old = notifyIcon.Icon;
             notifyIcon.Icon = System.Drawing.Icon.FromHandle(Hicon);
+            if (old != null) IconHandler.DestroyIcon(old.Handle);
         }
 
         /// <summary>
@@ -641,7 +649,10 @@ namespace Wpf
         {
             System.Drawing.Bitmap btmap = new System.Drawing.Bitmap(Wpf.Properties.Resources.pfeil51);
             IntPtr Hicon = btmap.GetHicon();
+            btmap.Dispose();
+            System.Drawing.Icon old = notifyIcon.Icon;
             notifyIcon.Icon = System.Drawing.Icon.FromHandle(Hicon);
+            if (old != null) IconHandler.DestroyIcon(old.Handle);
         }
 
         #endregion
