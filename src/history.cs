@@ -62,9 +62,8 @@ namespace Wpf
 
         public history()
         {
-            // The history file sits beside the executable: the last 11 characters of the
-            // executable path are cut off and history.txt is appended.
-            string iniPath = Path.Combine(System.Windows.Forms.Application.ExecutablePath.Substring(0, System.Windows.Forms.Application.ExecutablePath.Length - 11), "history.txt");
+            // The history file sits beside the executable.
+            string iniPath = Path.Combine(System.Windows.Forms.Application.StartupPath, "history.txt");
             historyfile = new IniFile(iniPath);
             loadentries();
         }
@@ -99,10 +98,15 @@ namespace Wpf
                         // section line and matches the yyyy-MM-dd form of Entry.Datum below.
                         d = d.Substring(0, d.Length - 3);
                     }
+                    else
+                    {
+                        // Without it the header keeps the brackets of its section line.
+                        d = d.Trim('[', ']');
+                    }
 
-                    // The section line is written whenever entrylist holds anything, even if only
-                    // null entries follow for this date.
-                    if (entrylist.Values.Count > 0)
+                    // The section line is written whenever either list holds anything, even if no
+                    // entry follows for this date.
+                    if (entrylist.Values.Count > 0 || nullentrylist.Values.Count > 0)
                         hl.SetValue("[" + d + "]", j++);
                     // Each entry is written under the date equal to its Datum as its header text
                     // followed by "|" and its count, the layout loadentries reads back.
@@ -212,10 +216,10 @@ namespace Wpf
                                 if (nr == 0)
                                 {
                                     // A zero count moves the preceding item out of the day's
-                                    // submenu into nullentrylist; its date is the current header
-                                    // minus two characters, e.g. "2014-09-15 Mo" gives "2014-09-15
-                                    // ".
-                                    DateTime d = DateTime.Parse(dateEntries[dateEntries.Count - 1].Header.ToString().Substring(0, dateEntries[dateEntries.Count - 1].Header.ToString().Length - 2));
+                                    // submenu into nullentrylist; its date is the first ten
+                                    // characters of the current header without its bracket, e.g.
+                                    // "2014-09-15 Mo" or "[2014-09-15]" give "2014-09-15".
+                                    DateTime d = DateTime.Parse(dateEntries[dateEntries.Count - 1].Header.ToString().TrimStart('[').Substring(0, 10));
                                     try
                                     {
                                         if (!nullentrylist.ContainsKey(subEntries[subEntries.Count - 1].Header.ToString()))
@@ -275,14 +279,15 @@ namespace Wpf
                     }
 
                     // sort the menu
-                    dateEntries.Sort((m1, m2) => m2.Header.ToString().CompareTo(m1.Header.ToString()));
+                    dateEntries.Sort((m1, m2) => m1.Header.ToString().CompareTo(m2.Header.ToString()));
 
                     // assign child items to their parent
                     foreach (MenuItem dmi in dateEntries)
                     {
-                        // dateEntries is now newest first, since date-first headers sort lexically
-                        // by date; each date gets a copy of its child list, and a date without
-                        // children gets no submenu.
+                        // dateEntries is now oldest first, since date-first headers sort lexically
+                        // by date, so today's header, once there, is the last one, which makeEntry
+                        // and updateEntry date new entries by; each date gets a copy of its child
+                        // list, and a date without children gets no submenu.
                         if (childs.ContainsKey(dmi.Header.ToString()))
                         {
                             dmi.ItemsSource = childs[dmi.Header.ToString()].ToList();
@@ -297,13 +302,14 @@ namespace Wpf
         }
 
         /// <summary>
-        /// Drops every date with an empty submenu from dateEntries itself and sorts the rest newest
-        /// first. Above App.historyentries only the newest are returned, in ascending order: five
-        /// dates 01 to 05 with a limit of 3 give 03, 04, 05. Otherwise the field itself is
-        /// returned, newest first.
+        /// Drops every date with an empty submenu from a copy of dateEntries, so Saveall still
+        /// writes the null entries of those dates, and sorts the rest newest first. Above
+        /// App.historyentries only the newest are returned, in ascending order: five dates 01 to 05
+        /// with a limit of 3 give 03, 04, 05. Otherwise the copy is returned, newest first.
         /// </summary>
         public List<MenuItem> getentries()
         {
+            List<MenuItem> dateEntries = new List<MenuItem>(this.dateEntries);
             for (int i = 0; i < dateEntries.Count; i++)
             {
                 if (dateEntries[i].Items.Count == 0)
@@ -388,10 +394,10 @@ namespace Wpf
             }
 
             // return as many sorted topentries as allowed in settings
-            topEntries.Sort((m1, m2) => m1.ToolTip.ToString().CompareTo(m2.ToolTip.ToString()));
-            // The sort compares the tooltip text ascending, so reversing puts the greatest text
-            // first; the limit branch takes the first App.topentries items and reverses them
-            // again.
+            topEntries.Sort((m1, m2) => int.Parse(m1.ToolTip.ToString().TrimEnd('x')).CompareTo(int.Parse(m2.ToolTip.ToString().TrimEnd('x'))));
+            // The sort compares the counts of the tooltips ascending, so reversing puts the
+            // highest count first; the limit branch takes the first App.topentries items and
+            // reverses them again.
             topEntries.Reverse();            
             if (topEntries.Count > App.topentries) {
                 List<MenuItem> te = new List<MenuItem>();
@@ -407,10 +413,16 @@ namespace Wpf
 
         /// <summary>
         /// On use, every entrylist item with this text gets its count raised by one and its date
-        /// set to now.
+        /// set to now. Today's header is added when missing, so Saveall writes the entry under it.
         /// </summary>
         internal void count(string link)
         {
+            string dt = "[" + DateTime.Now.ToString("yyyy-MM-dd") + "]";
+            if (App.withdays)
+                dt = withdays(dt);
+            if (!dateEntries.Exists(mi => mi.Header.ToString() == dt))
+                dateEntries.Add(new MenuItem { Header = dt });
+
             bool done = false;
             foreach (KeyValuePair<string, Entry> pair in entrylist)
             {
@@ -568,10 +580,9 @@ namespace Wpf
                 nullentrylist.Remove(mi.Header.ToString());
             }
 
-            // The date is the first header cut by two characters, counted from the length of the
-            // last header, so all headers need the same length; "2014-09-15 Mo" becomes
-            // "2014-09-15 ".
-            DateTime d = DateTime.Parse(dateEntries[0].Header.ToString().Substring(0, dateEntries[dateEntries.Count - 1].Header.ToString().Length - 2));
+            // The date is the first ten characters of the last header without its bracket, which
+            // is today's once addentry or count has run; "2014-09-15 Mo" becomes "2014-09-15".
+            DateTime d = DateTime.Parse(dateEntries[dateEntries.Count - 1].Header.ToString().TrimStart('[').Substring(0, 10));
 
             // Only an unclicked zero-count entry returns to the null list; entrylist.Add cannot
             // meet a duplicate since the key was removed above.
@@ -594,7 +605,7 @@ namespace Wpf
         {
             if (!entrylist.ContainsKey(subEntries[subEntries.Count - 1].Header.ToString()))
             {
-                DateTime d = DateTime.Parse(dateEntries[dateEntries.Count() - 1].Header.ToString().Substring(0, dateEntries[dateEntries.Count - 1].Header.ToString().Length - 2));
+                DateTime d = DateTime.Parse(dateEntries[dateEntries.Count() - 1].Header.ToString().TrimStart('[').Substring(0, 10));
 
                 if (nr == 0)
                 {
@@ -623,8 +634,8 @@ namespace Wpf
         /// <summary>
         /// Turns "[2014-09-15]" into "2014-09-15 Mo": the brackets are stripped, the date parsed in
         /// the current culture, the first two letters of its weekday name appended, and the
-        /// rebracketed text unwrapped again. Saveall cuts three characters and the date parsing
-        /// here cuts two, relying on this length.
+        /// rebracketed text unwrapped again. Saveall cuts three characters, relying on this length,
+        /// and the date parsing here takes the first ten.
         /// </summary>
         private string withdays(string s)
         {
