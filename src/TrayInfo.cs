@@ -46,7 +46,7 @@ namespace Wpf
             else if (ABInfo.Edge == AppBarInfo.ScreenEdge.Right)
             {
                 x = wa.Right - dx - 10;
-                y = wa.Bottom + dy - 160;
+                y = wa.Bottom - dy - 160;
             }
             // An edge matching none of the cases leaves the point at (0, 0).
             return new Point(x, y);

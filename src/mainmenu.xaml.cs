@@ -117,24 +117,28 @@ namespace Wpf
         private bool registerKeys()
         {
             bool erg = false;
+            hook.KeyPressed -= new EventHandler<KeyPressedEventArgs>(hook_KeyPressed);
             hook.KeyPressed += new EventHandler<KeyPressedEventArgs>(hook_KeyPressed);
             if (!hook.RegisterHotKey(ModifierKeys.Control | ModifierKeys.Shift, System.Windows.Forms.Keys.F12))
             {
                 App.logError("Warning: couldnt register hotkey F12");
                 erg = true;
             }
+            hook2.KeyPressed -= new EventHandler<KeyPressedEventArgs>(hook_KeyPressed2);
             hook2.KeyPressed += new EventHandler<KeyPressedEventArgs>(hook_KeyPressed2);
             if (!hook2.RegisterHotKey(ModifierKeys.Control | ModifierKeys.Shift, System.Windows.Forms.Keys.L))
             {
                 App.logError("Warning: couldnt register hotkey L");
                 erg = true;
             }
+            hook3.KeyPressed -= new EventHandler<KeyPressedEventArgs>(hook_KeyPressed3);
             hook3.KeyPressed += new EventHandler<KeyPressedEventArgs>(hook_KeyPressed3);
             if (!hook3.RegisterHotKey(ModifierKeys.Control | ModifierKeys.Shift, System.Windows.Forms.Keys.R))
             {
                 App.logError("Warning: couldnt register hotkey R");
                 erg = true;
             }
+            hook4.KeyPressed -= new EventHandler<KeyPressedEventArgs>(hook_KeyPressed4);
             hook4.KeyPressed += new EventHandler<KeyPressedEventArgs>(hook_KeyPressed4);
             if (!hook4.RegisterHotKey(ModifierKeys.Control | ModifierKeys.Shift, System.Windows.Forms.Keys.O))
             {
@@ -177,7 +181,7 @@ namespace Wpf
         private void hook_KeyPressed4(object sender, KeyPressedEventArgs e)
         {
             App.logDebug("open program path");
-            App.makeIt(System.Windows.Forms.Application.ExecutablePath.Substring(0, System.Windows.Forms.Application.ExecutablePath.Length - 11));
+            App.makeIt(System.Windows.Forms.Application.StartupPath);
         }
 
         public void ShowExit()
@@ -357,6 +361,9 @@ namespace Wpf
 
             IntPtr handle = bitm.GetHbitmap();
             System.Windows.Media.Imaging.BitmapSource bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(handle, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            IconHandler.DeleteObject(handle);
+            g.Dispose();
+            bitm.Dispose();
             return new Image { Source = bs };
         }
 
@@ -367,6 +374,8 @@ namespace Wpf
             {
                 IntPtr handle = bitmap.GetHbitmap();
                 bs = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(handle, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                IconHandler.DeleteObject(handle);
+                bitmap.Dispose();
             }
             catch (Exception exc)
             {
@@ -379,10 +388,10 @@ namespace Wpf
         internal static bool isTelnumber(string s)
         {
             string pattern;
-            s = s.Replace("+", "00");
             pattern = "^[+][0-9]\\d{2}-\\d{3}-\\d{4}$";
             Regex r = new Regex(pattern);
             if (r.IsMatch(s)) return true;
+            s = s.Replace("+", "00");
             pattern = "^([0-9]*\\-?\\ ?\\/?[0-9]*)$";
             r = new Regex(pattern);
             if (r.IsMatch(s)) return true;
@@ -421,6 +430,7 @@ namespace Wpf
         }
         private void ich_Closing(object sender, CancelEventArgs e)
         {
+            e.Cancel = true;
             hide();
         }
         private void ich_Loaded(object sender, RoutedEventArgs e)

@@ -81,6 +81,7 @@ namespace Wpf
         }
         private void ich_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            e.Cancel = true;
             hide();
         }
 
