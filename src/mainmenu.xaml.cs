@@ -42,7 +42,7 @@ namespace Wpf
         }
 
         private static Helper help = new Helper();
-        private static WindowInfo w = new WindowInfo();
+        private static WindowInfo infoWindow = new WindowInfo();
         private static KeyboardHook hook = new KeyboardHook();
         private static KeyboardHook hook2 = new KeyboardHook();
         private static KeyboardHook hook3 = new KeyboardHook();
@@ -107,7 +107,7 @@ namespace Wpf
             }
 
             updatehistorymenu();
-            w.Show();
+            infoWindow.Show();
         }
 
         private void regKeys(object sender, EventArgs e)
@@ -240,7 +240,7 @@ namespace Wpf
                 if (nullmenu.Header != null) { nullmenu.Header = null; mymenu.Items.Remove(nullmenu); }
             }
         }
-        public static T Limex<T>(Func<T> F, int Timeout, out bool dirExists)
+        public static T RunWithTimeout<T>(Func<T> F, int Timeout, out bool finished)
         {
             T result = default(T);
             Thread thrWorker = new Thread(delegate()
@@ -249,16 +249,16 @@ namespace Wpf
             });
 
             thrWorker.Start();
-            dirExists = thrWorker.Join(Timeout);
+            finished = thrWorker.Join(Timeout);
 
-            if (!dirExists)
+            if (!finished)
                 thrWorker.Abort();
             return result;
         }
-        public static T Limex<T>(Func<T> F, int Timeout)
+        public static T RunWithTimeout<T>(Func<T> F, int Timeout)
         {
             bool tmp;
-            return Limex<T>(F, Timeout, out tmp);
+            return RunWithTimeout<T>(F, Timeout, out tmp);
         }
         private void layoutItem(MenuItem mi)
         {
@@ -306,10 +306,10 @@ namespace Wpf
                     bool bFile = false;
                     bool bDirectory = false;
                     if (url.Contains("."))
-                        bFile = Limex<bool>(() => { return File.Exists(url); }, 100);
+                        bFile = RunWithTimeout<bool>(() => { return File.Exists(url); }, 100);
                     if (!bFile)
                     {
-                        bDirectory = Limex<bool>(() => { return Directory.Exists(url); }, 100);
+                        bDirectory = RunWithTimeout<bool>(() => { return Directory.Exists(url); }, 100);
                         if (bDirectory)
                         {
                             FileInfo lFile = new FileInfo(System.IO.Path.Combine(App.path, "explorer.gif"));
@@ -466,7 +466,7 @@ namespace Wpf
                     hide();
                     break;
                 case "info":
-                    w.show();
+                    infoWindow.show();
                     hide();
                     break;
                 case "exit":
