@@ -118,7 +118,7 @@ namespace Wpf
         /// <summary>
         /// Hours between automatic restarts, used for mainTimer.
         /// </summary>
-        double restartTime = (double)6;
+        double restartTime = 6;
         /// <summary>
         /// Milliseconds the hover and main menus stay visible; replaced by the positive
         /// times/showtime value.
@@ -136,9 +136,7 @@ namespace Wpf
         /// </summary>
         private static JpegBitmapEncoder GetEnc()
         {
-            JpegBitmapEncoder enc = new JpegBitmapEncoder();
-
-          return enc;
+            return new JpegBitmapEncoder();
         }
 
         /// <summary>
@@ -191,7 +189,7 @@ namespace Wpf
                 // null, which is handled just below.
                 f = System.Diagnostics.FileVersionInfo.GetVersionInfo(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "mscoree.dll"));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 
@@ -606,7 +604,7 @@ namespace Wpf
             mainTimer.Start();
 
             // Logs a summary of the settings; it writes only when logdebug enabled debug above.
-            logDebug("savehistory " + save.ToString() + " | logerrors " + error.ToString() + " | userpath " + path.ToString() + " | programpath " + System.Windows.Forms.Application.StartupPath + " ");
+            logDebug("savehistory " + save.ToString() + " | logerrors " + error.ToString() + " | userpath " + path + " | programpath " + System.Windows.Forms.Application.StartupPath + " ");
             
         }
 

@@ -174,37 +174,24 @@ namespace Wpf
         internal string getDefaultProgram(string end)
         {
             string res = string.Empty;
-            RegistryKey key = null;
-  
 
-            try
+            var dxExt = Convert.ToString(Registry.GetValue(@"HKEY_CLASSES_ROOT\" + end, "", ""));
+            if (!string.IsNullOrEmpty(dxExt))
             {
-                var dxExt = Convert.ToString(Registry.GetValue(@"HKEY_CLASSES_ROOT\" + end, "", ""));
-                if (!string.IsNullOrEmpty(dxExt))
-                {
-                    res = Convert.ToString(Registry.GetValue(@"HKEY_CLASSES_ROOT\" + dxExt + @"\SHELL\Open\COMMAND", "", " ")).ToLower();
-                }
-                if (!string.IsNullOrEmpty(res))
-                {
-                    if (!res.EndsWith("exe"))
-                    {
-                        //get rid of everything after the ".exe"
-                        res = res.Substring(0, res.LastIndexOf(".exe") + 4);
-                    }
-                    string[] s = res.Split(new Char[] {'"'});
-                    if (s.Length >= 2)
-                        return s[1].ToString();
-                    else
-                        return s[0].ToString();
-                }
-                    
+                res = Convert.ToString(Registry.GetValue(@"HKEY_CLASSES_ROOT\" + dxExt + @"\SHELL\Open\COMMAND", "", " ")).ToLower();
             }
-            finally
+            if (!string.IsNullOrEmpty(res))
             {
-                if (key != null)
+                if (!res.EndsWith("exe"))
                 {
-                    key.Close();
+                    //get rid of everything after the ".exe"
+                    res = res.Substring(0, res.LastIndexOf(".exe") + 4);
                 }
+                string[] s = res.Split(new Char[] {'"'});
+                if (s.Length >= 2)
+                    return s[1];
+                else
+                    return s[0];
             }
             return res;
         }

@@ -68,8 +68,7 @@ namespace Wpf
 
         private static System.Windows.Media.Imaging.JpegBitmapEncoder GetEnc()
         {
-            var enc = new System.Windows.Media.Imaging.JpegBitmapEncoder();
-            return enc;
+            return new System.Windows.Media.Imaging.JpegBitmapEncoder();
         }
         public mainmenu()
         {
@@ -154,7 +153,6 @@ namespace Wpf
             pt = new Drawing.Point();
             GetCursorPos(ref pt);
 
-            Drawing.Point upperLeft = TrayInfo.GetTrayLocation(left, top);
             this.Left = pt.X;
             this.Top = pt.Y;
 
