@@ -216,10 +216,8 @@ namespace Wpf
                                 if (nr == 0)
                                 {
                                     // A zero count moves the preceding item out of the day's
-                                    // submenu into nullentrylist; its date is the first ten
-                                    // characters of the current header without its bracket, e.g.
-                                    // "2014-09-15 Mo" or "[2014-09-15]" give "2014-09-15".
-                                    DateTime d = DateTime.Parse(dateEntries[dateEntries.Count - 1].Header.ToString().TrimStart('[').Substring(0, 10));
+                                    // submenu into nullentrylist, dated by the current header.
+                                    DateTime d = lastHeaderDate();
                                     try
                                     {
                                         if (!nullentrylist.ContainsKey(subEntries[subEntries.Count - 1].Header.ToString()))
@@ -417,9 +415,7 @@ namespace Wpf
         /// </summary>
         internal void count(string link)
         {
-            string dt = "[" + DateTime.Now.ToString("yyyy-MM-dd") + "]";
-            if (App.withdays)
-                dt = withdays(dt);
+            string dt = todayHeader();
             if (!dateEntries.Exists(mi => mi.Header.ToString() == dt))
                 dateEntries.Add(new MenuItem { Header = dt });
 
@@ -471,13 +467,7 @@ namespace Wpf
             MenuItem m;
 
             //--  date
-            string dt = "[" + DateTime.Now.ToString("yyyy-MM-dd") + "]";
-            // Today's header is built the same way loadentries builds headers, so the text
-            // comparisons below can find it.
-            if (App.withdays)
-            {
-                dt = withdays(dt);
-            }
+            string dt = todayHeader();
 
             bool newentry = true;
             // not existent for today ?
@@ -580,9 +570,8 @@ namespace Wpf
                 nullentrylist.Remove(mi.Header.ToString());
             }
 
-            // The date is the first ten characters of the last header without its bracket, which
-            // is today's once addentry or count has run; "2014-09-15 Mo" becomes "2014-09-15".
-            DateTime d = DateTime.Parse(dateEntries[dateEntries.Count - 1].Header.ToString().TrimStart('[').Substring(0, 10));
+            // The last header is today's once addentry or count has run.
+            DateTime d = lastHeaderDate();
 
             // Only an unclicked zero-count entry returns to the null list; entrylist.Add cannot
             // meet a duplicate since the key was removed above.
@@ -605,7 +594,7 @@ namespace Wpf
         {
             if (!entrylist.ContainsKey(subEntries[subEntries.Count - 1].Header.ToString()))
             {
-                DateTime d = DateTime.Parse(dateEntries[dateEntries.Count() - 1].Header.ToString().TrimStart('[').Substring(0, 10));
+                DateTime d = lastHeaderDate();
 
                 if (nr == 0)
                 {
@@ -629,6 +618,29 @@ namespace Wpf
             }
             // rebuild the nullmenu
             App.MainMenu.updatenullmenu();
+        }
+
+        /// <summary>
+        /// Today's header, built the same way loadentries builds headers, so text comparisons can
+        /// find it.
+        /// </summary>
+        private string todayHeader()
+        {
+            string dt = "[" + DateTime.Now.ToString("yyyy-MM-dd") + "]";
+            if (App.withdays)
+            {
+                dt = withdays(dt);
+            }
+            return dt;
+        }
+
+        /// <summary>
+        /// The date of the last header: its first ten characters without the bracket, so
+        /// "2014-09-15 Mo" and "[2014-09-15]" both give 2014-09-15.
+        /// </summary>
+        private DateTime lastHeaderDate()
+        {
+            return DateTime.Parse(dateEntries[dateEntries.Count - 1].Header.ToString().TrimStart('[').Substring(0, 10));
         }
 
         /// <summary>
