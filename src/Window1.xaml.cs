@@ -172,7 +172,7 @@ namespace Wpf
         public int checkString(string s)
         {
             if (mainmenu.isEmail(s)) return EMAIL;
-            if (s.Length > 9 && (s.StartsWith("www.") || s.StartsWith("http://") || s.StartsWith("https://"))) return WEB;
+            if (mainmenu.isWeb(s)) return WEB;
             if (App.enableftp && (s.StartsWith("ftp://") || s.StartsWith("ftps://"))) return FTP;
             if (File.Exists(s)) return FILE;
             if (Directory.Exists(s)) return DIRECTORY;

@@ -275,7 +275,7 @@ namespace Wpf
             }
             else
             {
-                if (url.Length > 9 && (url.StartsWith("www.") || url.StartsWith("http://") || url.StartsWith("https://")))
+                if (isWeb(url))
                 {
                     FileInfo lFile = new FileInfo(System.IO.Path.Combine(App.path, "browser.gif"));
                     if (!File.Exists(lFile.FullName))
@@ -397,6 +397,13 @@ namespace Wpf
             r = new Regex(pattern);
             if (r.IsMatch(s)) return true;
             return false;
+        }
+        /// <summary>
+        /// A web link: longer than nine characters and starting with www., http:// or https://.
+        /// </summary>
+        internal static bool isWeb(string url)
+        {
+            return url.Length > 9 && (url.StartsWith("www.") || url.StartsWith("http://") || url.StartsWith("https://"));
         }
         internal static bool isEmail(string emailAddress)
         {
